@@ -569,9 +569,15 @@ namespace VideoEditor.Bll
                 contentblock = messageHeadBlock.Concat(buffer).ToArray();
                 pipeClient.Write(contentblock, 0, contentblock.Length);
                 pipeClient.Flush();
-                // Blocks until the server has read the whole frame, so the following GetResult
-                // does not race the write.
-                pipeClient.WaitForPipeDrain();
+                // On Windows, blocks until the server has read the whole frame. Mono cannot wait
+                // for that, and the reply read that follows waits for the server all the same.
+                try
+                {
+                    pipeClient.WaitForPipeDrain();
+                }
+                catch (PlatformNotSupportedException)
+                {
+                }
 
                 return true;
 
@@ -646,7 +652,15 @@ namespace VideoEditor.Bll
                     byte[] messageHeadBlock = StructTobyte(head);
                     pipeClient.Write(messageHeadBlock, 0, messageHeadBlock.Length);
                     pipeClient.Flush();
-                    pipeClient.WaitForPipeDrain();
+                    // Mono cannot wait for the server to read the frame; the frame is sent all
+                    // the same.
+                    try
+                    {
+                        pipeClient.WaitForPipeDrain();
+                    }
+                    catch (PlatformNotSupportedException)
+                    {
+                    }
                     // The stream is disposed only when it was still connected; a broken pipe stays
                     // undisposed.
                     pipeClient.Dispose();

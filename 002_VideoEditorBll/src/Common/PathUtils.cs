@@ -29,10 +29,17 @@ namespace VideoEditor.Bll.Common
             if (!Directory.Exists(CachePath))
             {
                 DirectoryInfo directoryInfo = Directory.CreateDirectory(CachePath);
-                DirectorySecurity tempDirSecurity = directoryInfo.GetAccessControl();
-                // The rule is only added to the in-memory security object, which is never written
-                // back to the directory.
-                tempDirSecurity.AddAccessRule(new FileSystemAccessRule("Everyone", FileSystemRights.FullControl, AccessControlType.Allow));
+                try
+                {
+                    DirectorySecurity tempDirSecurity = directoryInfo.GetAccessControl();
+                    // The rule is only added to the in-memory security object, which is never written
+                    // back to the directory.
+                    tempDirSecurity.AddAccessRule(new FileSystemAccessRule("Everyone", FileSystemRights.FullControl, AccessControlType.Allow));
+                }
+                catch (PlatformNotSupportedException)
+                {
+                    // Mono has no access control lists; the folder is created all the same.
+                }
             }
             DirectoryInfo directoryCacheDir = new DirectoryInfo(CachePath);
             // Every loose file directly in the cache root is deleted at startup; subfolders such

@@ -1,0 +1,9 @@
+using System;
+
+namespace VideoEditor.Bll.Common
+{
+    public interface ILog
+    {
+        void Log(LogType logType, string logContent, Exception ex = null);
+    }
+}

@@ -1,0 +1,7 @@
+namespace VideoEditor.Bll.Common
+{
+    public interface ISerializer
+    {
+        string Serialize(object obj);
+    }
+}

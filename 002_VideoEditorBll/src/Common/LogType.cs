@@ -1,0 +1,12 @@
+namespace VideoEditor.Bll.Common
+{
+    public enum LogType
+    {
+        System,
+        DEBUG,
+        Error,
+        UserOperation,
+        Fatal,
+        Exception
+    }
+}

@@ -1,0 +1,7 @@
+namespace VideoEditor.Bll.Common
+{
+    public enum SerializerProviderType
+    {
+        Json
+    }
+}

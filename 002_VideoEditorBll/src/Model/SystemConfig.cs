@@ -1,0 +1,9 @@
+namespace VideoEditor.Model
+{
+    /// <summary>
+    /// Program settings, kept in Configs\SystemConfig.xml.
+    /// </summary>
+    public class SystemConfig
+    {
+    }
+}
