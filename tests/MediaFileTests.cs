@@ -58,6 +58,10 @@ namespace Tests
             Assert.Equal("source", File.ReadAllText(Path.Combine(dest, "sub", "missing.xml")));
             Assert.Equal("source", File.ReadAllText(Path.Combine(dest, "newer.xml")));
             Assert.Equal("dest", File.ReadAllText(Path.Combine(dest, "older.xml")));
+
+            // A file in a subfolder that cannot be copied fails the whole copy.
+            using (new FileStream(Path.Combine(source, "sub", "locked.xml"), FileMode.Create, FileAccess.Write, FileShare.None))
+                Assert.False(FileSystem.CopyFolder(source, dest));
         }
 
         [Fact]

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Threading.Tasks;
 using VideoEditor.Bll;
 using VideoEditor.Bll.Factory;
 using VideoEditor.Model;
@@ -10,7 +11,7 @@ namespace Tests
     public class VideoEditorClientTests
     {
         [Fact]
-        public void TheClientStartsTheServerTalksToItAndClosesIt()
+        public async Task TheClientStartsTheServerTalksToItAndClosesIt()
         {
             IVideoEditorClient client = VideoEditorClient.DefaultContext;
             Assert.True(client.OpenNew("localhost", 7391));
@@ -23,6 +24,15 @@ namespace Tests
             Assert.Equal(42, client.GetFramePos("42"));
             Assert.True(client.VerifyExportCompleted(command));
             Assert.True(client.PlayControl(command));
+
+            // A long request fills the server's console output and gives a reply longer than one
+            // read; the next reply must not carry what is left of it.
+            string longName = new string('x', 1 << 20);
+            var longReply = Task.Run(() => client.GetProperty(longName));
+            if (await Task.WhenAny(longReply, Task.Delay(30000)) != longReply)
+                server.Kill();
+            Assert.Equal(longName, await longReply);
+            Assert.Equal("clip.mp4", client.GetProperty("clip.mp4"));
 
             client.Close();
             Assert.True(server.WaitForExit(10000));

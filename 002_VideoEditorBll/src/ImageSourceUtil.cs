@@ -78,13 +78,23 @@ namespace VideoEditor.Bll
                 {
                     using (var bitmap = new System.Drawing.Bitmap(memoryStream))
                     {
-                        // GetHbitmap creates a GDI bitmap handle that is not released here, so
-                        // every call through this fallback keeps one GDI handle alive.
-                        result = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(bitmap.GetHbitmap(), System.IntPtr.Zero, System.Windows.Int32Rect.Empty, System.Windows.Media.Imaging.BitmapSizeOptions.FromEmptyOptions());
+                        // GetHbitmap creates a GDI bitmap handle, released once the copy is made.
+                        var hBitmap = bitmap.GetHbitmap();
+                        try
+                        {
+                            result = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(hBitmap, System.IntPtr.Zero, System.Windows.Int32Rect.Empty, System.Windows.Media.Imaging.BitmapSizeOptions.FromEmptyOptions());
+                        }
+                        finally
+                        {
+                            DeleteObject(hBitmap);
+                        }
                     }
                 }
             }
             return result;
-        }      
+        }
+
+        [System.Runtime.InteropServices.DllImport("gdi32.dll")]
+        private static extern bool DeleteObject(System.IntPtr hObject);
     }
 }

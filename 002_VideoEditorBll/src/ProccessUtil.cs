@@ -120,7 +120,7 @@ namespace VideoEditor.Bll
         [DllImport("kernel32", EntryPoint = "TerminateProcess")]
         static extern long TerminateProcess(int handle, int exitCode);
 
-        [DllImport("shell32.dll")]
+        [DllImport("shell32.dll", CharSet = CharSet.Unicode)]
         private static extern IntPtr ShellExecute(
    IntPtr hwnd,
    string lpOperation,
@@ -134,6 +134,9 @@ namespace VideoEditor.Bll
 
         [DllImport("kernel32.dll", CharSet = CharSet.Auto)]
         public static extern int GetProcessId(IntPtr hwnd);
+
+        [DllImport("kernel32.dll")]
+        private static extern bool CloseHandle(IntPtr handle);
 
         /// <summary>
         /// No result is returned, so a failed launch is not reported.
@@ -164,9 +167,9 @@ namespace VideoEditor.Bll
             {
                 try
                 {
-                    // The handle from SEE_MASK_NOCLOSEPROCESS is never closed here, so each call
-                    // keeps one process handle open.
+                    // The handle from SEE_MASK_NOCLOSEPROCESS is closed once the id is read.
                     iProcessId = GetProcessId(ExecInfo.hProcess);
+                    CloseHandle(ExecInfo.hProcess);
                 }
                 catch (Exception)
                 {

@@ -173,10 +173,11 @@ namespace VideoEditor.Bll
                 string debug = System.Configuration.ConfigurationManager.AppSettings.Get("IsDebug");
                 bool isDebug = !string.IsNullOrEmpty(debug) && debug == "1";
                 proc.StartInfo.CreateNoWindow = !isDebug;
-                // Redirected output is never read, so a server that writes a lot to stdout can
-                // block once the pipe buffer fills.
+                // Redirected output is read and dropped as it comes, so a server that writes a lot
+                // to stdout never blocks on a full pipe buffer.
                 proc.StartInfo.RedirectStandardOutput = true;//重定向输出                                                   
                 bool startResult = proc.Start();
+                proc.BeginOutputReadLine();
                 this.m_pid = proc.Id;
                 SingletonBase<SolreVioLoger>.Instance.Log(LogType.DEBUG, string.Format("run {0} [process port {1}  process Id {2}] {3}.", strMovieMakerFile, nPort, proc.Id, (startResult ? "success" : "fail")), null);
                 // Success depends on the pipe connecting, not on the process starting; the connect
@@ -225,6 +226,7 @@ namespace VideoEditor.Bll
             lock (_lock)
             {
                 this._isClosed = true;
+                this._isOpened = false;
                 if(VideoEditorClient.DefaultContext!=null)
                 {
                     VideoEditorClient.DefaultContext.ClosePipe();
@@ -595,28 +597,21 @@ namespace VideoEditor.Bll
             int readSize = 0;
             int headSize = 0;
             int dataSize = 0;
-            int bufferSize = 0;
             try
             {
                 if (!this.PipeisConnected)
                     throw new InvalidOperationException("GetResult Failed. Pipe: " + name + " DisConnected." + param);
 
-                bufferSize = pipeClient.OutBufferSize;
-                byte[] buffer = new byte[bufferSize];
-                // Assumes one Read returns the whole reply; a reply longer than OutBufferSize, or
-                // one split across reads, is cut short or fails.
-                readSize = pipeClient.Read(buffer, 0, buffer.Length);
-
                 tgMessageHead head = new tgMessageHead();
                 headSize = Marshal.SizeOf(head);
                 byte[] headBytes = new byte[headSize];
-                Array.Copy(buffer, headBytes, headSize);
+                // A reply can arrive in several reads: the whole header is read, then exactly
+                // msg_valuelen bytes, so nothing of it is left for the next reply.
+                readSize = this.ReadBlock(headBytes);
                 head = this.BytesToStuct(headBytes);
                 dataSize = head.msg_valuelen;
                 byte[] dataBytes = new byte[dataSize];
-                // Throws if msg_valuelen goes past the bytes in the buffer; this is logged and an
-                // empty result is returned.
-                Array.Copy(buffer, headSize, dataBytes, 0, dataSize);
+                readSize += this.ReadBlock(dataBytes);
                 JObject jb = (JObject)JsonConvert.DeserializeObject(new string(Encoding.UTF8.GetChars(dataBytes)));
                 if (jb != null)
                 {
@@ -627,13 +622,28 @@ namespace VideoEditor.Bll
             catch (Exception ex)
             {
 
-                SingletonBase<SolreVioLoger>.Instance.Log(LogType.Error, string.Format("Pipe:{0}{1}{2}{3} GetResult Failed:{4}{5}ReadSize:{6},HeadSize:{7},ValueSize:{8},BufferSize:{9}", name, Environment.NewLine,
+                SingletonBase<SolreVioLoger>.Instance.Log(LogType.Error, string.Format("Pipe:{0}{1}{2}{3} GetResult Failed:{4}{5}ReadSize:{6},HeadSize:{7},ValueSize:{8}", name, Environment.NewLine,
                     param, Environment.NewLine,
                     ex.StackTrace, Environment.NewLine,
-                    readSize, headSize, dataSize, bufferSize));              
+                    readSize, headSize, dataSize));              
             }
 
             return r;
+        }
+
+        /// <summary>
+        /// Reads until the block is full; a pipe closed before that throws.
+        /// </summary>
+        private int ReadBlock(byte[] block)
+        {
+            int offset = 0;
+            while (offset < block.Length)
+            {
+                int size = pipeClient.Read(block, offset, block.Length - offset);
+                if (size == 0) throw new EndOfStreamException("Pipe " + name + " closed.");
+                offset += size;
+            }
+            return offset;
         }
 
         public void ClosePipe()
@@ -661,11 +671,10 @@ namespace VideoEditor.Bll
                     catch (PlatformNotSupportedException)
                     {
                     }
-                    // The stream is disposed only when it was still connected; a broken pipe stays
-                    // undisposed.
-                    pipeClient.Dispose();
                     SingletonBase<SolreVioLoger>.Instance.Log(LogType.DEBUG, "Pipe:" + name + " Closed");
                 }
+                // A broken pipe is disposed as well, so its handle is released.
+                pipeClient.Dispose();
              
             }
             catch (Exception ex)

@@ -26,13 +26,15 @@ namespace ConvertServer
                     byte[] body = new byte[BitConverter.ToInt32(head, 4)];
                     if (!ReadFull(pipe, body))
                         break;
-                    string answer = Answer(Encoding.UTF8.GetString(body));
+                    string request = Encoding.UTF8.GetString(body);
+                    // Each request is written to the console, as a server logs its work.
+                    Console.WriteLine(request);
+                    string answer = Answer(request);
                     byte[] reply = Encoding.UTF8.GetBytes(new JObject(new JProperty("ReturnResultString", answer)).ToString(Formatting.None));
                     byte[] frame = new byte[HeadSize + reply.Length];
                     Array.Copy(head, 2, frame, 2, 2);
                     Array.Copy(BitConverter.GetBytes(reply.Length), 0, frame, 4, 4);
                     Array.Copy(reply, 0, frame, HeadSize, reply.Length);
-                    // One write, as the client reads a reply with a single Read.
                     pipe.Write(frame, 0, frame.Length);
                     pipe.Flush();
                 }

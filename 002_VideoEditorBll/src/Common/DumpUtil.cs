@@ -19,6 +19,9 @@ namespace VideoEditor.Bll.Common
             ref MinidumpExceptionInfo excepInfo,
             IntPtr userInfo, IntPtr extInfo);
 
+        [DllImport("kernel32.dll")]
+        private static extern int GetCurrentThreadId();
+
         /// <summary>
         /// Pack = 4 keeps the field layout the native call expects on both 32- and 64-bit
         /// processes.
@@ -101,9 +104,8 @@ namespace VideoEditor.Bll.Common
                 Process currentProcess = Process.GetCurrentProcess();
 
                 MinidumpExceptionInfo excepInfo = new MinidumpExceptionInfo();
-                // The managed thread id is passed where the native call expects an OS thread id;
-                // the two are different numbers.
-                excepInfo.ThreadId = Thread.CurrentThread.ManagedThreadId;
+                // The native call expects the OS thread id, not the managed one.
+                excepInfo.ThreadId = GetCurrentThreadId();
                 // Outside an exception filter or handler this returns zero and the dump carries no
                 // exception record.
                 excepInfo.ExceptionPointers = Marshal.GetExceptionPointers();

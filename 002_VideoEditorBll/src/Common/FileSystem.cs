@@ -58,7 +58,10 @@ namespace VideoEditor.Bll.Common
                 DirectoryInfo[] directoryInfos = dir.GetDirectories();
                 foreach (DirectoryInfo childDir in directoryInfos)
                 {
-                    CopyFolder(childDir.FullName, Path.Combine(destPath, childDir.Name));
+                    if (!CopyFolder(childDir.FullName, Path.Combine(destPath, childDir.Name)))
+                    {
+                        return false;
+                    }
                 }
             }
             catch (Exception ex)

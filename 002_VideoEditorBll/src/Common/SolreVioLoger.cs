@@ -122,7 +122,7 @@ namespace VideoEditor.Bll.Common
                         log.Debug(logContext.LogContent);
                         break;
                     case LogType.Error:
-                        log.Error(logContext.LogContent);
+                        log.Error(logContext.LogContent, logContext.Exception);
                         break;
                     case LogType.Exception:
                     case LogType.Fatal:
