@@ -75,16 +75,16 @@ namespace VideoEditor.Bll
         {
             var serviceName = "SolreVioMovieConvertServer";
             Configuration config = ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.None);
-            var configKey = "ServiceName";
-            if (config.AppSettings.Settings.AllKeys.Contains(configKey))
+            var serviceNameKey = "ServiceName";
+            if (config.AppSettings.Settings.AllKeys.Contains(serviceNameKey))
             {
-                serviceName = config.AppSettings.Settings[configKey].Value;
+                serviceName = config.AppSettings.Settings[serviceNameKey].Value;
             }
 
-            var configKey1 = "PipeName";
-            if (config.AppSettings.Settings.AllKeys.Contains(configKey1))
+            var pipeNameKey = "PipeName";
+            if (config.AppSettings.Settings.AllKeys.Contains(pipeNameKey))
             {
-                pipeName = config.AppSettings.Settings[configKey1].Value;
+                pipeName = config.AppSettings.Settings[pipeNameKey].Value;
             }
 
             strMovieMakerName = serviceName;
@@ -189,11 +189,11 @@ namespace VideoEditor.Bll
             }
             catch (Exception err)
             {
-                string str0 = err.Message;
-                str0 += " : ";
-                str0 += this.strMovieMakerFile;
-                str0 += "\n";
-                SingletonBase<SolreVioLoger>.Instance.Log(LogType.Exception, "The underlying service failed to start：" + str0 + "ex:" + err, null);
+                string errorText = err.Message;
+                errorText += " : ";
+                errorText += this.strMovieMakerFile;
+                errorText += "\n";
+                SingletonBase<SolreVioLoger>.Instance.Log(LogType.Exception, "The underlying service failed to start：" + errorText + "ex:" + err, null);
                 return false;
             }
         }
@@ -504,11 +504,11 @@ namespace VideoEditor.Bll
 
         public string Unicode_UTF8(string text)
         {
-            Encoding Unicode_encode = Encoding.GetEncoding("utf-8");
-            Encoding Unicode_decode = System.Text.Encoding.Unicode;   //转换前的编码方式
+            Encoding utf8Encoding = Encoding.GetEncoding("utf-8");
+            Encoding unicodeEncoding = System.Text.Encoding.Unicode;   //转换前的编码方式
             byte[] data = System.Text.Encoding.Unicode.GetBytes(text); //要转换的字符串
-            data = System.Text.Encoding.Convert(Unicode_decode, Unicode_encode, data);
-            return Unicode_encode.GetString(data);
+            data = System.Text.Encoding.Convert(unicodeEncoding, utf8Encoding, data);
+            return utf8Encoding.GetString(data);
         }
         #endregion
     }
@@ -567,8 +567,7 @@ namespace VideoEditor.Bll
                 head.msg_cmdtype = comdType;
                 head.msg_valuelen = buffer.Length;
                 byte[] messageHeadBlock = StructTobyte(head);
-                byte[] contentblock = new byte[messageHeadBlock.Length + buffer.Length];
-                contentblock = messageHeadBlock.Concat(buffer).ToArray();
+                byte[] contentblock = messageHeadBlock.Concat(buffer).ToArray();
                 pipeClient.Write(contentblock, 0, contentblock.Length);
                 pipeClient.Flush();
                 // On Windows, blocks until the server has read the whole frame. Mono cannot wait
