@@ -133,7 +133,7 @@ namespace VideoEditor.Bll
         private static extern bool ShellExecuteEx(ref Shellexecuteinfo lpExecInfo);
 
         [DllImport("kernel32.dll", CharSet = CharSet.Auto)]
-        public static extern int GetProcessId(IntPtr hwnd);
+        public static extern int GetProcessId(IntPtr hProcess);
 
         [DllImport("kernel32.dll")]
         private static extern bool CloseHandle(IntPtr handle);
@@ -196,7 +196,7 @@ namespace VideoEditor.Bll
             bool bResult = ShellExecuteEx(ref ExecInfo);
 
             // This runs before the success check, so a failed launch writes 0 to processHandle.
-            processHandle = ((IntPtr)ExecInfo.hProcess).ToInt32();
+            processHandle = ExecInfo.hProcess.ToInt32();
 
             if (bResult)
             {
