@@ -15,11 +15,10 @@ namespace VideoEditor.Bll
         /// </summary>
         public static System.Windows.Media.ImageSource GetImageSource(string imgPath)
         {
-            string path = imgPath;
             byte[] imgBuffer = null;
-            if (!string.IsNullOrEmpty(path) && System.IO.File.Exists(path))
+            if (!string.IsNullOrEmpty(imgPath) && System.IO.File.Exists(imgPath))
             {
-                imgBuffer = GetImageBytes(path);
+                imgBuffer = GetImageBytes(imgPath);
             }
             System.Windows.Media.Imaging.BitmapSource result = null;
             // If the WPF decoder throws on the bytes, the System.Drawing decoder gets a second

@@ -37,8 +37,7 @@ namespace VideoEditor.Bll.Common
             // needed between them.
             string t_all = string.Format("{0}|{1}{2}", "All Supported Files", videos, audios);
 
-            string filter = string.Format("{0}|{1}|{2}", t_all, t_videos, t_audios);
-            return filter;
+            return string.Format("{0}|{1}|{2}", t_all, t_videos, t_audios);
         }
         private static StringBuilder CombineStr(List<string> source)
         {

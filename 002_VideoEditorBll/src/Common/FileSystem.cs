@@ -18,8 +18,7 @@ namespace VideoEditor.Bll.Common
                 return null;
             }
 
-            FileInfo info = new FileInfo(fileName);
-            return info;
+            return new FileInfo(fileName);
         }
 
         /// <summary>
@@ -34,7 +33,7 @@ namespace VideoEditor.Bll.Common
             {
                 if (!Directory.Exists(destPath))
                 {
-                    DirectoryInfo destDir = Directory.CreateDirectory(destPath);
+                    Directory.CreateDirectory(destPath);
                 }
                 DirectoryInfo dir = new DirectoryInfo(sourcePath);
 

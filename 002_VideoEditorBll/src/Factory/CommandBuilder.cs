@@ -11,8 +11,7 @@ namespace VideoEditor.Bll.Factory
         {
             // Produces a single-action payload, e.g. {"Action":[{cmd, content}]}, in the shape
             // BuildCore builds.
-            string cmdStr = BuildCore(cmd, content).ToJSON();
-            return cmdStr;
+            return BuildCore(cmd, content).ToJSON();
         }
 
         /// <summary>
